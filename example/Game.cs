@@ -341,12 +341,18 @@ public class Game
         return float.Parse(text, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>The object at a path such as "Canvas/Tabs/Library", if it is on screen.</summary>
-    static GameObject Find(string path)
+    /// <summary>The object at a path such as "Canvas/Tabs/Library", shown or not.</summary>
+    public static Transform Locate(string path)
     {
         string[] parts = path.Split(new char[] { '/' }, 2);
         GameObject root = Engine.Roots().Find(o => o.name == parts[0]);
-        Transform t = root == null ? null : parts.Length == 1 ? root.transform : root.transform.FindChild(parts[1]);
+        return root == null ? null : parts.Length == 1 ? root.transform : root.transform.FindChild(parts[1]);
+    }
+
+    /// <summary>The object at that path, if it is on screen.</summary>
+    static GameObject Find(string path)
+    {
+        Transform t = Locate(path);
         if (t == null || !t.gameObject.activeInHierarchy)
         {
             Console.WriteLine("Error: " + path + (t == null ? " is not in the scene" : " is not on screen"));
