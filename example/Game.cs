@@ -375,6 +375,7 @@ public class Game
             target = cover.gameObject;
         }
         EventSystem.current.currentSelectedGameObject = target;
+        Console.WriteLine("clicked " + target.name);
         Toggle toggle = target.GetComponent<Toggle>();
         Button button = target.GetComponent<Button>();
         if (toggle != null)
