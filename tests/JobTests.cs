@@ -9,11 +9,6 @@ using Xunit;
 /// <summary>One test for each job of the game, run as a player runs it through the example.</summary>
 public class JobTests
 {
-    static readonly Color32 Red = new Color32(255, 0, 0, 255);
-    static readonly Color32 Orange = new Color32(255, 128, 0, 255);
-    static readonly Color32 Green = new Color32(0, 160, 0, 255);
-    static readonly Color32 Clear = new Color32(0, 0, 0, 0);
-
     [Fact]
     public void StartUpMakesEveryThumbnailBehindTheWaitingScreen()
     {
@@ -78,12 +73,7 @@ public class JobTests
         Assert.Contains("shown: PurchaseImage", play.Do("click Canvas/Preview/Content/A1"));
         Assert.Equal("$1.99", Play.Get("Canvas/PurchaseImage/PackPrice").GetComponent<Text>().text);
         Assert.Equal("$9.99", Play.Get("Canvas/PurchaseImage/AllPrice").GetComponent<Text>().text);
-        Assert.False(Shown("Painting"));
-    }
-
-    static bool Shown(string panel)
-    {
-        return Play.Shown("Canvas/" + panel);
+        Assert.False(Play.Shown("Canvas/Painting"));
     }
 
     [Fact]
@@ -92,14 +82,14 @@ public class JobTests
         Play play = Play.Started();
         play.Edit("S1");
         play.Do("click Canvas/Painting/Colors", "wait 0.5", "click Canvas/Colors/ColorPanelHolder1/Orange", "click Canvas/Painting/Colors");
-        Assert.Equal(Orange, Play.ColorOf("Canvas/Painting/History/History1"));
-        Assert.Equal(Red, Play.ColorOf("Canvas/Painting/History/History2"));
-        Assert.Equal(Green, Play.ColorOf("Canvas/Painting/History/History3"));
-        Assert.Contains("picture at the tap: " + Orange, play.Do(Play.Center));
+        Assert.Equal(Play.Orange, Play.ColorOf("Canvas/Painting/History/History1"));
+        Assert.Equal(Play.Red, Play.ColorOf("Canvas/Painting/History/History2"));
+        Assert.Equal(Play.Green, Play.ColorOf("Canvas/Painting/History/History3"));
+        Assert.Contains("picture at the tap: " + Play.Orange, play.Do(Play.Center));
         play.Do("click Canvas/Painting/History/History3");
-        Assert.Equal(Green, Play.ColorOf("Canvas/Painting/History/History1"));
-        Assert.Equal(Orange, Play.ColorOf("Canvas/Painting/History/History3"));
-        Assert.Contains("picture at the tap: " + Green, play.Do(Play.Center));
+        Assert.Equal(Play.Green, Play.ColorOf("Canvas/Painting/History/History1"));
+        Assert.Equal(Play.Orange, Play.ColorOf("Canvas/Painting/History/History3"));
+        Assert.Contains("picture at the tap: " + Play.Green, play.Do(Play.Center));
     }
 
     [Fact]
@@ -107,10 +97,11 @@ public class JobTests
     {
         Play play = Play.Started();
         play.Edit("S1");
-        Assert.Equal(Clear, play.Middle());
+        Assert.Equal(Play.Clear, play.Middle());
         play.Do(Play.Center);
-        Assert.Equal(Red, play.Middle());
-        Assert.Equal(Red, play.Game.m_Filler.GetComponent<Renderer>().material.mainTexture is Texture2D t ? t.GetPixels32()[0] : Clear);
+        Color32[] painted = play.Pixels();
+        Assert.Equal(Play.Red, painted[0]);
+        Assert.Equal(Play.Red, painted[painted.Length - 1]);
     }
 
     [Fact]
@@ -119,11 +110,11 @@ public class JobTests
         Play play = Play.Started();
         play.Edit("S1");
         play.Do(Play.Center, "click Canvas/Painting/History/History2", Play.Center);
-        Assert.Equal(Green, play.Middle());
+        Assert.Equal(Play.Green, play.Middle());
         play.Do("click Canvas/Painting/Undo");
-        Assert.Equal(Red, play.Middle());
+        Assert.Equal(Play.Red, play.Middle());
         play.Do("click Canvas/Painting/Undo");
-        Assert.Equal(Clear, play.Middle());
+        Assert.Equal(Play.Clear, play.Middle());
     }
 
     [Fact]
@@ -132,13 +123,13 @@ public class JobTests
         Play play = Play.Started();
         play.Edit("S1");
         play.Do(Play.Center, "click Canvas/Painting/Reset", "click Canvas/ResetPanel/No", "wait 0.2");
-        Assert.False(Shown("ResetPanel"));
-        Assert.Equal(Red, play.Middle());
+        Assert.False(Play.Shown("Canvas/ResetPanel"));
+        Assert.Equal(Play.Red, play.Middle());
         Assert.Contains("shown: ResetPanel", play.Do("click Canvas/Painting/Reset"));
         Assert.Contains("hidden: ResetPanel", play.Do("click Canvas/ResetPanel/Yes", "wait 0.2"));
-        Assert.Equal(Clear, play.Middle());
+        Assert.Equal(Play.Clear, play.Middle());
         play.Do("click Canvas/Painting/Undo");
-        Assert.Equal(Clear, play.Middle());
+        Assert.Equal(Play.Clear, play.Middle());
     }
 
     [Fact]
@@ -151,11 +142,11 @@ public class JobTests
         Assert.Equal(1, PlayerPrefs.GetInt("Standard_S1_Modified"));
         Texture2D saved = new Texture2D(0, 0);
         Assert.True(saved.LoadImage(Convert.FromBase64String(PlayerPrefs.GetString("Standard_S1"))));
-        Assert.Equal(Red, saved.GetPixels32()[0]);
+        Assert.Equal(Play.Red, saved.GetPixels32()[0]);
         Texture2D thumb = Play.Thumb("Canvas/Preview/Content/S1");
         Assert.Equal(256, thumb.width);
-        Assert.Equal(Red, thumb.GetPixels32()[0]);
-        Assert.Equal(Clear, Play.Thumb("Canvas/Preview/Content/S2").GetPixels32()[0]);
+        Assert.Equal(Play.Red, thumb.GetPixels32()[0]);
+        Assert.Equal(Play.Clear, Play.Thumb("Canvas/Preview/Content/S2").GetPixels32()[0]);
     }
 
     [Fact]
@@ -169,13 +160,13 @@ public class JobTests
         Assert.Equal(1, content.childCount);
         Assert.Equal("Standard_S1_Modified", Play.Get("Canvas/MyWork/Content/S1/Panel/Image").GetComponent<Image>().sprite.name);
         play.Do("click Canvas/MyWork/Content/S1", "wait 1");
-        Assert.Equal(Red, play.Middle());
+        Assert.Equal(Play.Red, play.Middle());
         play.Do("click Canvas/Painting/History/History2", Play.Center, "click Canvas/Painting/Home", "wait 1");
-        Assert.Equal(Green, Play.Thumb("Canvas/MyWork/Content/S1").GetPixels32()[0]);
+        Assert.Equal(Play.Green, Play.Thumb("Canvas/MyWork/Content/S1").GetPixels32()[0]);
         Assert.False(PlayerPrefs.HasKey("Animals_S1"));
         Texture2D saved = new Texture2D(0, 0);
         saved.LoadImage(Convert.FromBase64String(PlayerPrefs.GetString("Standard_S1")));
-        Assert.Equal(Green, saved.GetPixels32()[0]);
+        Assert.Equal(Play.Green, saved.GetPixels32()[0]);
     }
 
     [Fact]
@@ -202,7 +193,7 @@ public class JobTests
         Play play = Play.Started();
         play.Edit("S3");
         Color32[] colors = new Color32[64 * 32];
-        colors[0] = Red;
+        colors[0] = Play.Red;
         play.Game.m_Library.SaveOnShare(new byte[] { 1, 2, 3 }, colors, 64, 32);
         Assert.Equal("AQID", PlayerPrefs.GetString("Standard_S3"));
         Assert.Equal(64, PlayerPrefs.GetInt("Standard_S3_w"));
@@ -224,7 +215,7 @@ public class JobTests
         Assert.Equal(99, PlayerPrefs.GetInt("A6_Unlocked"));
         Assert.False(PlayerPrefs.HasKey("Se1_Unlocked"));
         play.Do("click Canvas/Preview/Content/A2", "wait 1");
-        Assert.True(Shown("Painting"));
+        Assert.True(Play.Shown("Canvas/Painting"));
     }
 
     [Fact]
@@ -234,7 +225,7 @@ public class JobTests
         play.Do(Play.Animals, "wait 1", "click Canvas/Preview/Content/A1");
         UnityPurchasing.PayForTests = true;
         Assert.Contains("Store: unlock.all.packs paid", play.Do("click Canvas/PurchaseImage/BuyAll"));
-        Assert.False(Shown("PurchaseImage"));
+        Assert.False(Play.Shown("Canvas/PurchaseImage"));
         Assert.Equal(99, PlayerPrefs.GetInt("Se1_Unlocked"));
         Assert.Equal(99, PlayerPrefs.GetInt("Y6_Unlocked"));
         Assert.False(Play.Shown("Canvas/Preview/Content/A1/Panel/LockImage"));

@@ -15,6 +15,12 @@ public class Play
     public const string Standard = "click Canvas/Library/Pages/Page1/Standard";
     public const string Animals = "click Canvas/Library/Pages/Page2/Animals";
     public const string Center = "tap 384 512";
+    public static readonly Color32 Red = new Color32(255, 0, 0, 255);
+    public static readonly Color32 Orange = new Color32(255, 128, 0, 255);
+    public static readonly Color32 Green = new Color32(0, 160, 0, 255);
+    public static readonly Color32 Blue = new Color32(0, 0, 255, 255);
+    public static readonly Color32 Black = new Color32(0, 0, 0, 255);
+    public static readonly Color32 Clear = new Color32(0, 0, 0, 0);
     public readonly Game Game;
     public readonly string Folder;
     private readonly StringWriter m_Out = new StringWriter();
@@ -71,11 +77,16 @@ public class Play
         return Get(path).GetComponent<Image>().color;
     }
 
+    /// <summary>The painted picture's pixels.</summary>
+    public Color32[] Pixels()
+    {
+        return ((Texture2D)Game.m_Filler.GetComponent<Renderer>().sharedMaterial.mainTexture).GetPixels32();
+    }
+
     /// <summary>The painted picture's pixel at the middle of the screen.</summary>
     public Color32 Middle()
     {
-        Texture2D tex = (Texture2D)Game.m_Filler.GetComponent<Renderer>().sharedMaterial.mainTexture;
-        return tex.GetPixels32()[tex.width / 2 + tex.height / 2 * tex.width];
+        return Pixels()[256 * 512 + 256];
     }
 
     public static Texture2D Thumb(string path)

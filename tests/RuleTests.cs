@@ -5,31 +5,25 @@ using Xunit;
 /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
 public class RuleTests
 {
-    static readonly Color32 Red = new Color32(255, 0, 0, 255);
-    static readonly Color32 Green = new Color32(0, 160, 0, 255);
-    static readonly Color32 Blue = new Color32(0, 0, 255, 255);
-    static readonly Color32 Black = new Color32(0, 0, 0, 255);
-    static readonly Color32 Clear = new Color32(0, 0, 0, 0);
-
     [Fact]
     public void TapsInTheBandsOrWhilePausedPaintNothing()
     {
         Play play = Play.Started();
         play.Do(Play.Standard, "wait 1", "click Canvas/Preview/Content/S1", "wait 0.31", Play.Center);
-        Assert.Equal(Clear, play.Middle());
+        Assert.Equal(Play.Clear, play.Middle());
         play.Do("wait 0.1", "tap 384 200", "click Canvas/Painting/Colors", Play.Center);
-        Assert.Equal(Clear, play.Middle());
+        Assert.Equal(Play.Clear, play.Middle());
         play.Do("click Canvas/Painting/Colors", "click Canvas/Painting/Reset", Play.Center);
-        Assert.Equal(Clear, play.Middle());
+        Assert.Equal(Play.Clear, play.Middle());
         play.Do("click Canvas/ResetPanel/No", "wait 0.2", "tap 384 220");
-        Assert.Equal(Red, play.Middle());
+        Assert.Equal(Play.Red, play.Middle());
 
         PlayerPrefs.SetInt("NoAds", 99);
         PlayerPrefs.Save();
         play = Play.Started(play.Folder);
         play.Edit("S2");
         play.Do("tap 384 150");
-        Assert.Equal(Red, play.Middle());
+        Assert.Equal(Play.Red, play.Middle());
     }
 
     [Fact]
@@ -40,7 +34,7 @@ public class RuleTests
         Color32[] art = new Color32[512 * 512];
         for (int i = 200; i <= 312; i++)
         {
-            art[200 * 512 + i] = art[312 * 512 + i] = art[i * 512 + 200] = art[i * 512 + 312] = Black;
+            art[200 * 512 + i] = art[312 * 512 + i] = art[i * 512 + 200] = art[i * 512 + 312] = Play.Black;
         }
         art[100 * 512 + 100] = new Color32(0, 0, 0, 128);
         Texture2D tex = new Texture2D(512, 512);
@@ -48,17 +42,17 @@ public class RuleTests
         play.Game.m_Filler.generateBorder(tex);
         play.Game.m_Filler.SetTexture(tex, null, "Art/Standard/Small/S1");
         play.Do("wait 0.2", Play.Center);
-        Color32[] painted = ((Texture2D)play.Game.m_Filler.GetComponent<Renderer>().sharedMaterial.mainTexture).GetPixels32();
-        Assert.Equal(Red, painted[201 * 512 + 201]);
-        Assert.Equal(Red, painted[311 * 512 + 311]);
-        Assert.Equal(Black, painted[200 * 512 + 256]);
-        Assert.Equal(Clear, painted[199 * 512 + 256]);
-        Assert.Equal(Clear, painted[0]);
+        Color32[] painted = play.Pixels();
+        Assert.Equal(Play.Red, painted[201 * 512 + 201]);
+        Assert.Equal(Play.Red, painted[311 * 512 + 311]);
+        Assert.Equal(Play.Black, painted[200 * 512 + 256]);
+        Assert.Equal(Play.Clear, painted[199 * 512 + 256]);
+        Assert.Equal(Play.Clear, painted[0]);
 
         play.Do("tap 300.5 512", "tap 150.75 278.75", Play.Center, "click Canvas/Painting/Undo");
-        Assert.Equal(Clear, play.Middle());
-        painted = ((Texture2D)play.Game.m_Filler.GetComponent<Renderer>().sharedMaterial.mainTexture).GetPixels32();
-        Assert.Equal(Black, painted[256 * 512 + 200]);
+        Assert.Equal(Play.Clear, play.Middle());
+        painted = play.Pixels();
+        Assert.Equal(Play.Black, painted[256 * 512 + 200]);
         Assert.Equal(new Color32(0, 0, 0, 128), painted[100 * 512 + 100]);
     }
 
@@ -68,15 +62,15 @@ public class RuleTests
         Play play = Play.Started();
         play.Edit("S1");
         play.Do("click Canvas/Painting/History/History3");
-        Assert.Equal(Blue, Play.ColorOf("Canvas/Painting/History/History1"));
-        Assert.Equal(Green, Play.ColorOf("Canvas/Painting/History/History2"));
-        Assert.Equal(Red, Play.ColorOf("Canvas/Painting/History/History3"));
+        Assert.Equal(Play.Blue, Play.ColorOf("Canvas/Painting/History/History1"));
+        Assert.Equal(Play.Green, Play.ColorOf("Canvas/Painting/History/History2"));
+        Assert.Equal(Play.Red, Play.ColorOf("Canvas/Painting/History/History3"));
         play.Do("click Canvas/Painting/History/History1");
-        Assert.Equal(Blue, Play.ColorOf("Canvas/Painting/History/History1"));
+        Assert.Equal(Play.Blue, Play.ColorOf("Canvas/Painting/History/History1"));
         play.Do("click Canvas/Painting/Colors", "wait 0.5", "click Canvas/Colors/ColorPanelHolder1/Green");
-        Assert.Equal(Green, Play.ColorOf("Canvas/Painting/History/History1"));
-        Assert.Equal(Blue, Play.ColorOf("Canvas/Painting/History/History2"));
-        Assert.Equal(Green, Play.ColorOf("Canvas/Painting/History/History3"));
+        Assert.Equal(Play.Green, Play.ColorOf("Canvas/Painting/History/History1"));
+        Assert.Equal(Play.Blue, Play.ColorOf("Canvas/Painting/History/History2"));
+        Assert.Equal(Play.Green, Play.ColorOf("Canvas/Painting/History/History3"));
     }
 
     [Fact]
@@ -118,7 +112,7 @@ public class RuleTests
         Assert.DoesNotContain("WaitingScreen", second.Log);
 
         second.Edit("S1");
-        Color32[] colors = { Red, Clear, Red, Clear, Red, Clear, Red, Clear };
+        Color32[] colors = { Play.Red, Play.Clear, Play.Red, Play.Clear, Play.Red, Play.Clear, Play.Red, Play.Clear };
         second.Game.m_Library.SaveOnShare(new byte[] { 1 }, colors, 4, 2);
         Texture2D thumb = new Texture2D(0, 0);
         thumb.LoadImage(System.Convert.FromBase64String(PlayerPrefs.GetString("Standard_S1_Thumb")));
