@@ -11,7 +11,6 @@ namespace UnityEngine
         public static Vector2 zero { get { return new Vector2(0, 0); } }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-        public override string ToString() { return string.Format("({0:0.##}, {1:0.##})", x, y); }
     }
 
     public struct Vector3
@@ -31,7 +30,6 @@ namespace UnityEngine
             Vector3 d = a - b;
             return (float)Math.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z);
         }
-        public override string ToString() { return string.Format("({0:0.##}, {1:0.##}, {2:0.##})", x, y, z); }
     }
 
     public struct Rect
@@ -63,7 +61,6 @@ namespace UnityEngine
             return new Color32(Byte(c.r), Byte(c.g), Byte(c.b), Byte(c.a));
         }
         static byte Byte(float f) { return (byte)Math.Round(Mathf.Clamp01(f) * 255f); }
-        public override string ToString() { return string.Format("RGBA({0:0.###}, {1:0.###}, {2:0.###}, {3:0.###})", r, g, b, a); }
     }
 
     public struct Color32
