@@ -140,9 +140,7 @@ public class JobTests
         play.Do(Play.Center);
         Assert.Contains("shown: Preview", play.Do("click Canvas/Painting/Home", "wait 1"));
         Assert.Equal(1, PlayerPrefs.GetInt("Standard_S1_Modified"));
-        Texture2D saved = new Texture2D(0, 0);
-        Assert.True(saved.LoadImage(Convert.FromBase64String(PlayerPrefs.GetString("Standard_S1"))));
-        Assert.Equal(Play.Red, saved.GetPixels32()[0]);
+        Assert.Equal(Play.Red, Play.Saved("Standard_S1").GetPixels32()[0]);
         Texture2D thumb = Play.Thumb("Canvas/Preview/Content/S1");
         Assert.Equal(256, thumb.width);
         Assert.Equal(Play.Red, thumb.GetPixels32()[0]);
@@ -164,9 +162,7 @@ public class JobTests
         play.Do("click Canvas/Painting/History/History2", Play.Center, "click Canvas/Painting/Home", "wait 1");
         Assert.Equal(Play.Green, Play.Thumb("Canvas/MyWork/Content/S1").GetPixels32()[0]);
         Assert.False(PlayerPrefs.HasKey("Animals_S1"));
-        Texture2D saved = new Texture2D(0, 0);
-        saved.LoadImage(Convert.FromBase64String(PlayerPrefs.GetString("Standard_S1")));
-        Assert.Equal(Play.Green, saved.GetPixels32()[0]);
+        Assert.Equal(Play.Green, Play.Saved("Standard_S1").GetPixels32()[0]);
     }
 
     [Fact]

@@ -89,6 +89,14 @@ public class Play
         return Pixels()[256 * 512 + 256];
     }
 
+    /// <summary>The picture saved in the prefs under that key.</summary>
+    public static Texture2D Saved(string key)
+    {
+        Texture2D tex = new Texture2D(0, 0);
+        Assert.True(tex.LoadImage(Convert.FromBase64String(PlayerPrefs.GetString(key))));
+        return tex;
+    }
+
     public static Texture2D Thumb(string path)
     {
         return Get(path + "/Panel/Image").GetComponent<Image>().sprite.texture;

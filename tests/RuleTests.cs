@@ -114,8 +114,7 @@ public class RuleTests
         second.Edit("S1");
         Color32[] colors = { Play.Red, Play.Clear, Play.Red, Play.Clear, Play.Red, Play.Clear, Play.Red, Play.Clear };
         second.Game.m_Library.SaveOnShare(new byte[] { 1 }, colors, 4, 2);
-        Texture2D thumb = new Texture2D(0, 0);
-        thumb.LoadImage(System.Convert.FromBase64String(PlayerPrefs.GetString("Standard_S1_Thumb")));
+        Texture2D thumb = Play.Saved("Standard_S1_Thumb");
         Assert.Equal(2, thumb.width);
         Assert.Equal(new Color32(128, 0, 0, 128), thumb.GetPixels32()[1]);
     }
