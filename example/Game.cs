@@ -159,8 +159,9 @@ public class Game
         menu.m_OnToggleInfoEvent = Event(() => Show(tabs, info));
         menu.m_OnGeneratePreviewEvent = Event(() => Show(tabs, preview));
         menu.m_OnOpenPurchaseImageEvent = Event(() => purchaseImage.SetActive(true));
-        menu.m_OnOpenEditorEvent = Event(() => Show(painting));
-        menu.m_OnLeaveEditorToPreviewEvent = Event(() => { Show(tabs, preview); library.ReGeneratePreview(); });
+        GameObject[] shownBeforeEditor = null;
+        menu.m_OnOpenEditorEvent = Event(() => { shownBeforeEditor = Array.FindAll(m_Screens, screen => screen.activeSelf); Show(painting); });
+        menu.m_OnLeaveEditorToPreviewEvent = Event(() => { Show(shownBeforeEditor); library.ReGeneratePreview(); });
 
         GameObject analytics = Make("Analytics", null);
         analytics.AddComponent<TALTADORAnalytics>();

@@ -159,7 +159,7 @@ public class JobTests
         Assert.Equal("Standard_S1_Modified", Play.Get("Canvas/MyWork/Content/S1/Panel/Image").GetComponent<Image>().sprite.name);
         play.Do("click Canvas/MyWork/Content/S1", "wait 1");
         Assert.Equal(Play.Red, play.Middle());
-        play.Do("click Canvas/Painting/History/History2", Play.Center, "click Canvas/Painting/Home", "wait 1");
+        Assert.Contains("shown: MyWork", play.Do("click Canvas/Painting/History/History2", Play.Center, "click Canvas/Painting/Home", "wait 1"));
         Assert.Equal(Play.Green, Play.Thumb("Canvas/MyWork/Content/S1").GetPixels32()[0]);
         Assert.False(PlayerPrefs.HasKey("Animals_S1"));
         Assert.Equal(Play.Green, Play.Saved("Standard_S1").GetPixels32()[0]);
