@@ -85,6 +85,21 @@ public class TALTADORInAppPurchase : MonoBehaviour
 			ENKUIMainMenu.Instance.m_Library.UnlockGroup("florals.pack");
 			ENKUIMainMenu.Instance.RemoveAds();
 		}
+		if (licenses.ContainsKey("animals2.pack") && licenses["animals2.pack"] == 1)
+		{
+			ENKUIMainMenu.Instance.m_Library.UnlockGroup("animals2.pack");
+			ENKUIMainMenu.Instance.RemoveAds();
+		}
+		if (licenses.ContainsKey("mandala2.pack") && licenses["mandala2.pack"] == 1)
+		{
+			ENKUIMainMenu.Instance.m_Library.UnlockGroup("mandala2.pack");
+			ENKUIMainMenu.Instance.RemoveAds();
+		}
+		if (licenses.ContainsKey("paintings.pack") && licenses["paintings.pack"] == 1)
+		{
+			ENKUIMainMenu.Instance.m_Library.UnlockGroup("paintings.pack");
+			ENKUIMainMenu.Instance.RemoveAds();
+		}
 		// All pref changes above are written in one save.
 		PlayerPrefs.Save();
     }

@@ -264,9 +264,10 @@ public class JobTests
     public void RestoringUnlocksOwnedProductsAndRemovesAds()
     {
         Play play = Play.Started();
-        TALTADORInAppPurchase.RestoreTransactions(new Dictionary<string, int> { { "colors.palette", 1 }, { "sea.pack", 1 }, { "animals.pack", 0 } });
+        TALTADORInAppPurchase.RestoreTransactions(new Dictionary<string, int> { { "colors.palette", 1 }, { "sea.pack", 1 }, { "paintings.pack", 1 }, { "animals.pack", 0 } });
         Assert.False(Play.Get("Canvas/Colors/ColorPanelHolder2/Lock").activeSelf);
         Assert.Equal(99, PlayerPrefs.GetInt("Se6_Unlocked"));
+        Assert.Equal(99, PlayerPrefs.GetInt("W1_Unlocked"));
         Assert.NotEqual(99, PlayerPrefs.GetInt("A1_Unlocked"));
         Assert.Equal(99, PlayerPrefs.GetInt("NoAds"));
         Play.Started(play.Folder);
