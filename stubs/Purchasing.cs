@@ -62,10 +62,17 @@ namespace UnityEngine.Purchasing
         [JsonInclude] public List<ProductCatalogItem> products = new List<ProductCatalogItem>();
         public ICollection<ProductCatalogItem> allProducts { get { return products; } }
 
+        private static ProductCatalog s_Default;
+
+        /// <summary>Read once: the store reads it again for the prices after the scripts have.</summary>
         public static ProductCatalog LoadDefaultCatalog()
         {
-            string file = Path.Combine(AppContext.BaseDirectory, "Resources", "IAPProductCatalog.json");
-            return JsonSerializer.Deserialize<ProductCatalog>(File.ReadAllText(file));
+            if (s_Default == null)
+            {
+                string file = Path.Combine(AppContext.BaseDirectory, "Resources", "IAPProductCatalog.json");
+                s_Default = JsonSerializer.Deserialize<ProductCatalog>(File.ReadAllText(file));
+            }
+            return s_Default;
         }
     }
 
