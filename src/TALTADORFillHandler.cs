@@ -11,7 +11,7 @@ using Lean;
 public class TALTADORFillHandler : MonoBehaviour
 {
 	/// <summary>
-	/// Raised with the path of the JPG written by SaveToJPG, while its file stream is still open.
+	/// Raised with the path of the JPG written by SaveToJPG, once its file is written and closed.
 	/// </summary>
 	public static event Action<string> OnShareFile;
 
@@ -93,15 +93,15 @@ public class TALTADORFillHandler : MonoBehaviour
 		using (var binaryWriter = new System.IO.BinaryWriter(fileStream))
 		{
 			binaryWriter.Write(bytes);
-			if (OnShareFile != null)
-			{
-				OnShareFile(path);
-			}
-			if (!Application.isEditor)
-			{
-				m_Share.Share("Art Therapy", path, string.Empty, "Art Therapy");
-				TALTADORAnalytics.LogShareImage(ENKUIMainMenu.Instance.m_Library.CurrentTextureName);
-			}
+		}
+		if (OnShareFile != null)
+		{
+			OnShareFile(path);
+		}
+		if (!Application.isEditor)
+		{
+			m_Share.Share("Art Therapy", path, string.Empty, "Art Therapy");
+			TALTADORAnalytics.LogShareImage(ENKUIMainMenu.Instance.m_Library.CurrentTextureName);
 		}
 		UnityEngine.Object.Destroy(m_Tex2);
 
@@ -194,6 +194,11 @@ public class TALTADORFillHandler : MonoBehaviour
         LeanTouch.OnFingerTap += OnTap;
 		m_Share = gameObject.AddComponent<NativeShare>();
     }
+
+	void OnDestroy()
+	{
+		LeanTouch.OnFingerTap -= OnTap;
+	}
 
 	void OnTap(LeanFinger finger)
 	{

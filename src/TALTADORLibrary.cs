@@ -20,7 +20,7 @@ public class TALTADORLibrary : MonoBehaviour {
     public GameObject[] m_WaitingFlowLeaves;
 
     //Common
-    public TextureFormat m_ThumbnailTextureFormat = TextureFormat.RGBAHalf;
+    public TextureFormat m_ThumbnailTextureFormat = TextureFormat.RGBA32;
     public int m_ThumbnailScalarFactor = 2;
 
     private Dictionary<string, List<string>> m_FilesList = new Dictionary<string, List<string>>();
@@ -563,11 +563,11 @@ public class TALTADORLibrary : MonoBehaviour {
     }
 
     /// <summary>
-    /// The caller passes bytes that are already encoded, so they are stored as they are. The keys
-    /// use m_CurrentCollection and skip the My Work name.
+    /// The caller passes bytes that are already encoded, so they are stored as they are. Like
+    /// SaveProgress, work reopened from My Work keeps its original collection's keys.
     /// </summary>
     public void SaveOnShare(byte[] byteArray, Color32[] colors, int width, int height) {
-        string savedImageName = m_CurrentCollection + "_" + m_CurrentTextureName;
+        string savedImageName = (m_BackToMyWork ? m_MyWorkCollectionName : m_CurrentCollection) + "_" + m_CurrentTextureName;
         string encodedBytes = Convert.ToBase64String(byteArray);
         PlayerPrefs.SetString(savedImageName, encodedBytes);
         PlayerPrefs.SetInt(savedImageName + "_w", width);

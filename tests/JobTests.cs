@@ -159,6 +159,8 @@ public class JobTests
         Assert.Equal("Standard_S1_Modified", Play.Get("Canvas/MyWork/Content/S1/Panel/Image").GetComponent<Image>().sprite.name);
         play.Do("click Canvas/MyWork/Content/S1", "wait 1");
         Assert.Equal(Play.Red, play.Middle());
+        play.Game.m_Library.SaveOnShare(new byte[] { 1 }, new Color32[4], 2, 2);
+        Assert.Equal("AQ==", PlayerPrefs.GetString("Standard_S1"));
         Assert.Contains("shown: MyWork", play.Do("click Canvas/Painting/History/History2", Play.Center, "click Canvas/Painting/Home", "wait 1"));
         Assert.Equal(Play.Green, Play.Thumb("Canvas/MyWork/Content/S1").GetPixels32()[0]);
         Assert.False(PlayerPrefs.HasKey("Animals_S1"));
@@ -170,8 +172,13 @@ public class JobTests
     {
         Play play = Play.Started();
         play.Edit("S1");
+        byte[] handedOn = null;
+        Action<string> onShareFile = path => handedOn = File.ReadAllBytes(path);
+        TALTADORFillHandler.OnShareFile += onShareFile;
         string shared = play.Do("click Canvas/Painting/Share");
+        TALTADORFillHandler.OnShareFile -= onShareFile;
         string file = Path.Combine(play.Folder, "temp.jpg");
+        Assert.Equal(File.ReadAllBytes(file), handedOn);
         Assert.Contains("Share: Art Therapy, " + file, shared);
         Assert.Contains("Analytics: ShareImage / S1", shared);
         Texture2D jpg = new Texture2D(0, 0);
@@ -332,6 +339,12 @@ public class JobTests
         play.Do("drag Canvas/Library 0.5 0", "wait 2");
         Assert.InRange(pages.localPosition.x, -0.01f, 0.01f);
         play.Do("drag Canvas/Library -600 0", "drag Canvas/Library -600 0", "wait 3");
+        Assert.InRange(pages.localPosition.x, -1536.01f, -1535.99f);
+        play.Do("drag Canvas/Library 600 0", "wait 2");
+        Assert.InRange(pages.localPosition.x, -768.01f, -767.99f);
+        play.Do("drag Canvas/Library 300 0", "wait 2", "drag Canvas/Library -600 0", "wait 2");
+        Assert.InRange(pages.localPosition.x, -768.01f, -767.99f);
+        play.Do("drag Canvas/Library -768 0", "wait 2");
         Assert.InRange(pages.localPosition.x, -1536.01f, -1535.99f);
     }
 }
