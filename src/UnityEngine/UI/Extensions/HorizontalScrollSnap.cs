@@ -139,9 +139,9 @@ namespace UnityEngine.UI.Extensions
 			if(CurrentIndex >= 0)
 			{
 				_lerp = true;
-				// The target is the recorded position nearest to one ItemWidth away, so ItemWidth
-				// should roughly match the page spacing.
-				_lerp_target = FindClosestFrom(ScreensContainer.localPosition + new Vector3(ItemWidth, 0, 0), _positions);
+				// The target is the recorded position nearest to one ItemWidth away from where the
+				// drag began, so ItemWidth should roughly match the page spacing.
+				_lerp_target = FindClosestFrom(m_StartDragPos + new Vector3(ItemWidth, 0, 0), _positions);
 			}
 		}
 
@@ -153,7 +153,11 @@ namespace UnityEngine.UI.Extensions
 			if(CurrentIndex < Screens - 1)
 			{
 				_lerp = true;
-				_lerp_target = FindClosestFrom(ScreensContainer.localPosition - new Vector3(ItemWidth, 0, 0), _positions);
+				_lerp_target = FindClosestFrom(m_StartDragPos - new Vector3(ItemWidth, 0, 0), _positions);
+			}
+			else
+			{
+				_lerp_target = FindClosestFrom(ScreensContainer.localPosition, _positions);
 			}
 		}
 
