@@ -56,7 +56,7 @@ public class TALTADORAndroidIAP : MonoBehaviour, IStoreListener
 	}
 	
 	
-	public void OnPurchaseFailed( Product i, PurchaseFailureReason p ) 
+	public void OnPurchaseFailed( Product product, PurchaseFailureReason failureReason ) 
 	{
 		Debug.Log ("Pruchase failed");
 	}
@@ -138,8 +138,8 @@ public class TALTADORAndroidIAP : MonoBehaviour, IStoreListener
 		        Application.platform == RuntimePlatform.WSAPlayerARM || 
 		        Application.platform == RuntimePlatform.WSAPlayerX64)
 		{
-			IMicrosoftExtensions apple = m_StoreExtensionProvider.GetExtension<IMicrosoftExtensions>();
-			apple.RestoreTransactions();
+			IMicrosoftExtensions microsoft = m_StoreExtensionProvider.GetExtension<IMicrosoftExtensions>();
+			microsoft.RestoreTransactions();
 		}  
 	}
     

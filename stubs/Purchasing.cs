@@ -18,7 +18,7 @@ namespace UnityEngine.Purchasing
     {
         void OnInitialized(IStoreController controller, IExtensionProvider extensions);
         void OnInitializeFailed(InitializationFailureReason error);
-        void OnPurchaseFailed(Product i, PurchaseFailureReason p);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason);
         PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
     }
 
