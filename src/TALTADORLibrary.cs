@@ -222,7 +222,7 @@ public class TALTADORLibrary : MonoBehaviour {
         // The total feeds the leaf progress in GenerateAllThumbs; it is a float so that division
         // is not truncated early.
         foreach (KeyValuePair<string, List<string>> pair in m_FilesList) {
-            m_TotalThumbsCount += (float) pair.Value.Count;
+            m_TotalThumbsCount += pair.Value.Count;
         }
 
         // The enumerator is kept across frames; m_FilesList must not change after this or MoveNext
@@ -293,28 +293,25 @@ public class TALTADORLibrary : MonoBehaviour {
 
         m_MyWorkScrollPanel.GetComponent<ContentSizeFitter>().enabled = true;
 
-        int index = 0;
         foreach (KeyValuePair<string, List<string>> pair in m_FilesList) {
             foreach (string fileName in pair.Value) {
-                string fName = fileName;
                 // Only pictures that have a "_Modified" flag are listed.
-                if (PlayerPrefs.HasKey(pair.Key + "_" + fName + "_Modified")) {
+                if (PlayerPrefs.HasKey(pair.Key + "_" + fileName + "_Modified")) {
                     GameObject mod = Instantiate<GameObject>(m_PreviewButtomTemplate);
-                    mod.name = fName;
+                    mod.name = fileName;
                     GameObject btn = mod.transform.FindChild("Panel/Image").gameObject;
 
-                    string savedImageName = pair.Key + "_" + fName;
+                    string savedImageName = pair.Key + "_" + fileName;
                     Texture2D tex = LoadTexture(savedImageName + "_Thumb");
                     Sprite sp = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(tex.width / 2, tex.height / 2), 100f);
                     // My Work sprites are named Collection_File_Modified. SetWorkingImage splits
                     // on '_' and takes parts 0 and 1, so collection and file names must not
                     // contain '_'.
-                    sp.name = pair.Key + "_" + fName + "_Modified";
+                    sp.name = pair.Key + "_" + fileName + "_Modified";
                     btn.GetComponent<Image>().sprite = sp;
 
                     mod.transform.SetParent(m_MyWorkScrollPanel.transform, false);
                     mod.SetActive(true);
-                    index++;
                 }
             }
         }
@@ -452,12 +449,11 @@ public class TALTADORLibrary : MonoBehaviour {
         m_CurrentCollection = collectionName;
         string[] files = m_FilesList[m_CurrentCollection].ToArray();
         foreach (string fileName in files) {
-            string fName = fileName;
             GameObject go = Instantiate<GameObject>(m_PreviewButtomTemplate);
-            go.name = fName;
+            go.name = fileName;
             GameObject btn = go.transform.FindChild("Panel/Image").gameObject;
 
-            string savedImageName = collectionName + "_" + fName;
+            string savedImageName = collectionName + "_" + fileName;
             GameObject lockImage = go.transform.FindChild("Panel/LockImage").gameObject;
 
             // Only turns the lock on; template buttons are expected to start with it hidden.
@@ -467,7 +463,7 @@ public class TALTADORLibrary : MonoBehaviour {
 
             Texture2D tex = LoadTexture(savedImageName + "_Thumb");
             Sprite sp = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(tex.width / 2, tex.height / 2), 100f);
-            sp.name = fName;
+            sp.name = fileName;
             btn.GetComponent<Image>().sprite = sp;
             go.transform.SetParent(m_PreviewScrollPanel.transform, false);
             go.SetActive(true);
