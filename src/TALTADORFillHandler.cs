@@ -50,7 +50,7 @@ public class TALTADORFillHandler : MonoBehaviour
 	/// </summary>
 	Texture2D getOpaueCurrentImage()
     {
-		Texture2D m_Tex2 = new Texture2D(m_Tex.width, m_Tex.height);
+		Texture2D opaqueTex = new Texture2D(m_Tex.width, m_Tex.height);
 		Color32[] newTex = new Color32[colors.Length];
 		colors.CopyTo(newTex, 0);
 		for (int i = 0; i < newTex.Length; i++)
@@ -60,13 +60,13 @@ public class TALTADORFillHandler : MonoBehaviour
 				newTex[i] = Color.white;
 			}
 		}
-		m_Tex2.SetPixels32(newTex);
-		m_Tex2.Apply();
+		opaqueTex.SetPixels32(newTex);
+		opaqueTex.Apply();
 		newTex = null;
 		// The copy is returned as a new texture, which the caller must Destroy because the GC does
 		// not free texture memory.
 		GC.Collect();
-		return m_Tex2;
+		return opaqueTex;
 
 	}
 
@@ -85,8 +85,8 @@ public class TALTADORFillHandler : MonoBehaviour
 	/// </summary>
 	public void SaveToJPG()
 	{
-        Texture2D m_Tex2 = getOpaueCurrentImage();
-        byte[] bytes = m_Tex2.EncodeToJPG(100);
+        Texture2D opaqueTex = getOpaueCurrentImage();
+        byte[] bytes = opaqueTex.EncodeToJPG(100);
 		string path = System.IO.Path.Combine(Application.persistentDataPath, "temp.jpg");
 		// FileMode.Create truncates, so each share overwrites the same temp.jpg.
 		using (var fileStream = System.IO.File.Open(path, System.IO.FileMode.Create))
@@ -103,7 +103,7 @@ public class TALTADORFillHandler : MonoBehaviour
 			m_Share.Share("Art Therapy", path, string.Empty, "Art Therapy");
 			TALTADORAnalytics.LogShareImage(ENKUIMainMenu.Instance.m_Library.CurrentTextureName);
 		}
-		UnityEngine.Object.Destroy(m_Tex2);
+		UnityEngine.Object.Destroy(opaqueTex);
 
 	}
 
@@ -150,9 +150,9 @@ public class TALTADORFillHandler : MonoBehaviour
 	{
 		m_UndoList.Clear();
         colors = new Color32[1];
-        var sprites = Resources.Load<Sprite>(m_CurrentFileName);
-        m_Tex = new Texture2D(sprites.texture.width, sprites.texture.height, m_Library.m_ThumbnailTextureFormat, false);
-        m_Tex.SetPixels32(sprites.texture.GetPixels32());
+        var sprite = Resources.Load<Sprite>(m_CurrentFileName);
+        m_Tex = new Texture2D(sprite.texture.width, sprite.texture.height, m_Library.m_ThumbnailTextureFormat, false);
+        m_Tex.SetPixels32(sprite.texture.GetPixels32());
         m_Tex.Apply();
         colors = m_Tex.GetPixels32();
         LargeImage.sharedMaterial.mainTexture = m_CurrentLargeImage;
@@ -298,7 +298,7 @@ public class TALTADORFloodFill
 
 	/// <summary>
 	/// Scanline fill: each span found is queued, and the rows above and below it are scanned.
-	/// m_ColorSet marks visited pixels, so no pixel is filled twice and the loop ends.
+	/// pixelsChecked marks visited pixels, so no pixel is filled twice and the loop ends.
 	/// </summary>
 	public static void floodFill(Texture2D mTex, ref Color32[] colors, int x, int y, Color fillColor, bool[] persist)
 	{
@@ -307,8 +307,8 @@ public class TALTADORFloodFill
 
 		Queue<FloodFillRange> ranges = new Queue<FloodFillRange>();
 
-		bool[]	m_ColorSet = new bool[width * height];
-		LinearFill(x, y, width, ref colors, fillColor, ref m_ColorSet, persist, ref ranges);
+		bool[]	pixelsChecked = new bool[width * height];
+		LinearFill(x, y, width, ref colors, fillColor, ref pixelsChecked, persist, ref ranges);
 
 		while (ranges.Count > 0)
 		{
@@ -323,14 +323,14 @@ public class TALTADORFloodFill
 			{
 				// The row bounds are checked before indexing, so the first and last rows never
 				// read outside the array.
-				if (range.Y > 0 && (!m_ColorSet[upPxIdx] && persist[upPxIdx]))
+				if (range.Y > 0 && (!pixelsChecked[upPxIdx] && persist[upPxIdx]))
 				{
-					LinearFill(i, upY, width, ref colors, fillColor, ref m_ColorSet, persist, ref ranges);
+					LinearFill(i, upY, width, ref colors, fillColor, ref pixelsChecked, persist, ref ranges);
 				}
 
-				if (range.Y < (height - 1) && (!m_ColorSet[downPxIdx] && persist[downPxIdx]))
+				if (range.Y < (height - 1) && (!pixelsChecked[downPxIdx] && persist[downPxIdx]))
 				{
-					LinearFill(i, downY, width, ref colors, fillColor, ref m_ColorSet, persist, ref ranges);
+					LinearFill(i, downY, width, ref colors, fillColor, ref pixelsChecked, persist, ref ranges);
 				}
 				downPxIdx++;
 				upPxIdx++;
